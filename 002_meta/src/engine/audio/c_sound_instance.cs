@@ -2,7 +2,6 @@ using Microsoft.Xna;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework;
 
-using engine.util;
 
 namespace engine.audio
 {

@@ -1,6 +1,7 @@
 using System.Collections;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
+using e_sound_type = meta.game.SoundManager.e_sound_type;
 
 namespace engine.audio
 {

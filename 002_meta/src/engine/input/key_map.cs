@@ -34,7 +34,7 @@ namespace engine.input
 
         public Keys Get(e_game_pad_key gk)
         {
-            return Keys.None;
+            return bindings.ContainsKey(gk) ? bindings[gk][0] : Keys.None;
         }
     }
 }

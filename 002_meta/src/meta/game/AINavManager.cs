@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using engine.input;
-using engine.models;
-using meta.parser;
 using Microsoft.Xna.Framework;
 
 namespace meta.game
@@ -49,7 +47,7 @@ namespace meta.game
         #endregion Properties
 
         // Initializes the nav mesh based upon the platforms supplied.
-        public void Construct(List<Platform> platforms, List<engine.input.AI.AILink> links)
+        public void Construct(List<Platform> platforms, List<AI.AILink> links)
         {
             if (links == null)
             {
@@ -63,7 +61,7 @@ namespace meta.game
             }
 
             // Gets the platforms that the links are referencing and moves them over into our nodes
-            foreach(engine.input.AI.AILink link in links)
+            foreach(AI.AILink link in links)
             {
                 // Set up connections based upon all the links
                 Nodes[(int)link.StartPlatformID].AddConnection(Nodes[(int)link.EndPlatformID], link);
@@ -151,7 +149,7 @@ namespace meta.game
         // Computes the path to get to our goal from the starting node. Returns false if there are no nodes to search.
         public bool FindPathHeuristic(ref List<AINodeConnection> path, float[] heuristicValue, int depth, int startID, PlayerIndex playerIndex)
         {
-            if (heuristicValue.Length != (int)AINodeAttribute.NUM_VALUES)
+            if (heuristicValue.Length != (int)NodeAttribute.NUM_VALUES)
             {
                 throw new Exception("Not enough heuristics sent in.");
             }
@@ -314,7 +312,7 @@ namespace meta.game
                 // Iterate through all players and set the influences
                 for (int i = 0; i < 4; i++)
                 {
-                    Dude other = (Dude)game.game_objects[(int)engine.models.e_game_object_type.PLAYER1 + i];
+                    Dude other = (Dude)game.game_objects[(int)e_object_type.DUDE0 + i];
                     if (other.active && other.isAlive())
                     {
                         // Calculate the distance to a dude
@@ -355,7 +353,7 @@ namespace meta.game
                 // Iterate through all balls, and see if we can set the ball location attribute
                 for (int i = 0; i < (int)GameParams.instance.get(GameParams.ParameterRef.BALL_COUNT); i++)
                 {
-                    Ball ball = (Ball)game.game_objects[(int)e_game_object_type.BALL + i];
+                    Ball ball = (Ball)game.game_objects[(int)e_object_type.BALL_START + i];
 
                     if (ball.active
                         && ball.carrier == null
@@ -384,9 +382,9 @@ namespace meta.game
         private bool IsAttributeValid(PlayerIndex playerIndex, int attributeIndex)
         {
             // Always consider ourselves an obstacle
-            if (attributeIndex == (int)AINodeAttribute.DUDE1 + (int)playerIndex || 
-                attributeIndex == (int)AINodeAttribute.DUDE1_BALL + (int)playerIndex ||
-                attributeIndex == (int)AINodeAttribute.DUDE1_DEADLY_BALL + (int)playerIndex)
+            if (attributeIndex == (int)NodeAttribute.DUDE1 + (int)playerIndex || 
+                attributeIndex == (int)NodeAttribute.DUDE1_BALL + (int)playerIndex ||
+                attributeIndex == (int)NodeAttribute.DUDE1_DEADLY_BALL + (int)playerIndex)
             {
                 return false;
             }
@@ -400,9 +398,9 @@ namespace meta.game
                 // overlaps the check above.
                 if (player.team == dude.team || !dude.isAlive())
                 {
-                    if (attributeIndex == (int)AINodeAttribute.DUDE1 + i || 
-                        attributeIndex == (int)AINodeAttribute.DUDE1_BALL + i || 
-                        attributeIndex == (int)AINodeAttribute.DUDE1_DEADLY_BALL + i)
+                    if (attributeIndex == (int)NodeAttribute.DUDE1 + i || 
+                        attributeIndex == (int)NodeAttribute.DUDE1_BALL + i || 
+                        attributeIndex == (int)NodeAttribute.DUDE1_DEADLY_BALL + i)
                     {
                         return false;
                     }

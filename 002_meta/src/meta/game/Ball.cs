@@ -156,7 +156,7 @@ namespace meta.game
 
             double angle = 0.0f;
 
-            Microsoft.Xna.Framework.Graphics.Color color = Microsoft.Xna.Framework.Graphics.Color.White;
+            Microsoft.Xna.Framework.Color color = Microsoft.Xna.Framework.Color.White;
 
             Microsoft.Xna.Framework.Graphics.SpriteEffects effect = Microsoft.Xna.Framework.Graphics.SpriteEffects.None;
 
@@ -175,7 +175,7 @@ namespace meta.game
             if (GameParams.instance.@get(GameParams.ParameterRef.COLLISION_DEBUG) == 1.0f)
             {
                 CollisionBox collision_rect = this.collision_bounds();
-                spriteBatch.Draw(BaseGameComponent.pixel, game_cam.calculate_draw_rectangle(m_vPos.X + collision_rect.X, m_vPos.Y + collision_rect.Y, collision_rect.Width, collision_rect.Height), null, Microsoft.Xna.Framework.Graphics.Color.White, 0.0f, Vector2.Zero, Microsoft.Xna.Framework.Graphics.SpriteEffects.None, 0.0f);
+                spriteBatch.Draw(BaseGameComponent.pixel, game_cam.calculate_draw_rectangle(m_vPos.X + collision_rect.X, m_vPos.Y + collision_rect.Y, collision_rect.Width, collision_rect.Height), null, Microsoft.Xna.Framework.Color.White, 0.0f, Vector2.Zero, Microsoft.Xna.Framework.Graphics.SpriteEffects.None, 0.0f);
             }
         }
 

@@ -2,8 +2,6 @@ using engine.input;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.GamerServices;
-using engine.models;
-using engine.events;
 
 namespace meta.game
 {

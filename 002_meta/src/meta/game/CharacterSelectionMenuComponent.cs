@@ -7,14 +7,7 @@ using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Net;
-using Microsoft.Xna.Framework.Storage;
 using engine.input;
-using engine;
-using meta.game.params_ns;
-using meta.debug;
-using meta.game.objects;
-using meta.engine.rendering;
-using meta.net;
 using AI;
 
 namespace meta.game
@@ -181,7 +174,7 @@ namespace meta.game
                     player_color_selections[i] = BaseGameComponent.rand.Next(BaseGameComponent.PLAYER_COLORS);
                 }
             }
-            else if (BaseGameComponent.instance.game_type == e_game_type.TEAMS)
+            else if (BaseGameComponent.instance.game_type == e_game_type.TEAM)
             {
                 _flying_banner.texture = team_banner_texture;
                 _current_controls = team_controls_texture;
@@ -337,7 +330,7 @@ namespace meta.game
                             }
                             WasInteraction = true;
                         }
-                        else if (pad.YPressed && BaseGameComponent.instance.game_type == e_game_type.TEAMS)
+                        else if (pad.YPressed && BaseGameComponent.instance.game_type == e_game_type.TEAM)
                         {
                             if (!selections_finalized[index])
                             {
@@ -438,7 +431,7 @@ namespace meta.game
                         _transitioningCharToBot = true;
                     }
                 }
-                else if (BaseGameComponent.instance.game_type == e_game_type.TEAMS)
+                else if (BaseGameComponent.instance.game_type == e_game_type.TEAM)
                 {
                     if ((!_onBotScreen && finalizedCount == 4) || (_onBotScreen && finalizedCount > 1))
                     {
@@ -781,7 +774,7 @@ namespace meta.game
             {
                 selections_finalized[(int)index] = true;
 
-                if (player_team_selections[(int)index] == (int)e_team.ANGELS)
+                if (player_team_selections[(int)index] == (int)e_team.ANGEL)
                 {
                     SoundManager.instance.playSound(SoundManager.e_sound_type.ANGEL_MEDIUM_TAUNT, null);
                 }
@@ -1005,7 +998,7 @@ namespace meta.game
 
         bool check_validity(PlayerIndex index)
         {
-            return player_team_selections[(int)index] != (int)e_team.NEUTRAL;
+            return player_team_selections[(int)index] != (int)e_team.NONE;
         }
 
         bool start_valid()
@@ -1024,7 +1017,7 @@ namespace meta.game
 
                 return false;
             }
-            else if (BaseGameComponent.instance.game_type == e_game_type.TEAMS)
+            else if (BaseGameComponent.instance.game_type == e_game_type.TEAM)
             {
                 int angel_count = 0;
                 int devil_count = 0;
@@ -1193,7 +1186,7 @@ namespace meta.game
                                 }
                                 WasInteraction = true;
                             }
-                            else if (pad.YPressed && BaseGameComponent.instance.game_type == e_game_type.TEAMS)
+                            else if (pad.YPressed && BaseGameComponent.instance.game_type == e_game_type.TEAM)
                             {
                                 if (!selections_finalized[i])
                                 {

@@ -1,7 +1,5 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using engine.models;
-using engine.events;
 
 namespace meta.game
 {

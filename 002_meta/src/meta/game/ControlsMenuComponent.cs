@@ -3,9 +3,7 @@ using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 
-using meta.game.sound;
 
-using meta.AI;
 
 using engine.input;
 

@@ -5,15 +5,11 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 
-using meta.game.sound;
 using engine.ui;
 using engine.input;
 
-using engine.physics;
 
-using meta.graphics;
 
-using meta.AI;
 
 
 namespace meta.game
@@ -43,7 +39,7 @@ namespace meta.game
 
         public void load(e_team team, float scale, ref Vector2 start_pos, ref Vector2 start_vel)
         {
-            if (team == e_team.ANGELS)
+            if (team == e_team.ANGEL)
             {
                 _current_texture = DeadDude.dead_angel_tex;
             }
@@ -64,7 +60,7 @@ namespace meta.game
 
             // The sprite faces the way it was thrown; the texture faces left, so rightward motion
             // flips it.
-            _orientation = (m_vVel.X < 0) ? EXOrientation.LEFT : EXOrientation.RIGHT;
+            _orientation = (m_vVel.X < 0) ? EXOrientation.eLeft : EXOrientation.eRight;
 
             activate();
         }
@@ -78,7 +74,7 @@ namespace meta.game
                 Color.White, 
                 0.0f,
                 Vector2.Zero,
-                _orientation == EXOrientation.LEFT ? SpriteEffects.None : SpriteEffects.FlipHorizontally,
+                _orientation == EXOrientation.eLeft ? SpriteEffects.None : SpriteEffects.FlipHorizontally,
                 0.0f);
 
             // The debug flag is a parameter, so it is compared against exactly 1.0.

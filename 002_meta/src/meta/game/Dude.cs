@@ -4,8 +4,6 @@ using Microsoft.Xna.Framework.Graphics;
 
 using System;
 
-using EngineBFD;
-using EngineBFD.particles;
 
 namespace meta.game
 {
@@ -168,7 +166,7 @@ namespace meta.game
 				{
 					m_alive = false;
 					m_vAcc.X = 0;
-					((DeadDude)BaseGameComponent.instance.game_objects[(int)game_object_types.dude_dead + (int)m_controlling_player]).load(_team, growth_scale(m_power), ref m_vPos, ref m_vVel);
+					((DeadDude)BaseGameComponent.instance.game_objects[(int)e_object_type.DEAD_DUDE0 + (int)m_controlling_player]).load(_team, growth_scale(m_power), ref m_vPos, ref m_vVel);
 					playDeathSound();
 					if (m_carried_ball != null)
 					{

@@ -6,8 +6,6 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Input;
 
-using meta.AI;
-using meta.game.sound;
 
 using engine.ui;
 using engine.input;

@@ -1,9 +1,5 @@
 using engine.audio;
-using engine.hud;
-using engine.content;
 using engine.input;
-using engine.interfaces;
-using engine.params_;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
@@ -46,8 +42,8 @@ namespace meta.game
         #region Members
 
         // Heuristic Related Members
-        float[] _FindBallHeuristicWeights = new float[(int)AINodeAttribute.NUM_VALUES];      // Used when finding a new ball
-        float[] _ChasePlayerHeuristicWeights = new float[(int)AINodeAttribute.NUM_VALUES];   // Used when chasing down the player
+        float[] _FindBallHeuristicWeights = new float[(int)NodeAttribute.NUM_VALUES];      // Used when finding a new ball
+        float[] _ChasePlayerHeuristicWeights = new float[(int)NodeAttribute.NUM_VALUES];   // Used when chasing down the player
         private FindBallState _State;
         private TraversingPathToBallState _TraversingState = TraversingPathToBallState.INVALID;
         /// <summary>
@@ -88,20 +84,20 @@ namespace meta.game
         }
 
         /// <summary>
-        /// Fills the two weight tables indexed by AINodeAttribute. Each player slot i takes three
+        /// Fills the two weight tables indexed by NodeAttribute. Each player slot i takes three
         /// entries spaced NUM_BALL_COMBINE_ATTRIBS apart: plain dude, dude carrying a ball, and
         /// dude carrying a deadly ball.
         /// </summary>
         private void SetHeuristicWeights()
         {
             // Balls
-            _FindBallHeuristicWeights[(int)AINodeAttribute.Ball] =
+            _FindBallHeuristicWeights[(int)NodeAttribute.BALL] =
                 GameParams.instance.get(GameParams.ParameterRef.AI_FIND_BALL_WEIGHT_BALL);
 
-            _ChasePlayerHeuristicWeights[(int)AINodeAttribute.Ball] =
+            _ChasePlayerHeuristicWeights[(int)NodeAttribute.BALL] =
                 GameParams.instance.get(GameParams.ParameterRef.AI_CHASE_PLAYER_WEIGHT_BALL);
 
-            AINodeAttribute attrib = AINodeAttribute.DUDE1;
+            NodeAttribute attrib = NodeAttribute.DUDE1;
             // Four player slots; the layout assumes DUDE1 + i, then + NUM_BALL_COMBINE_ATTRIBS and
             // + 2 * NUM_BALL_COMBINE_ATTRIBS, all stay inside NUM_VALUES.
             for (int i = 0; i < 4; i++)
@@ -111,11 +107,11 @@ namespace meta.game
                     GameParams.instance.get(GameParams.ParameterRef.AI_FIND_BALL_WEIGHT_DUDE);
 
                 // Dudes + Ball
-                _FindBallHeuristicWeights[(int)(attrib + (int)AINodeAttribute.NUM_BALL_COMBINE_ATTRIBS + i)] =
+                _FindBallHeuristicWeights[(int)(attrib + (int)NodeAttribute.NUM_BALL_COMBINE_ATTRIBS + i)] =
                     GameParams.instance.get(GameParams.ParameterRef.AI_FIND_BALL_WEIGHT_DUDE_BALL);
 
                 // Dudes + Deadly Ball
-                _FindBallHeuristicWeights[(int)(attrib + 2 * (int)AINodeAttribute.NUM_BALL_COMBINE_ATTRIBS + i)] =
+                _FindBallHeuristicWeights[(int)(attrib + 2 * (int)NodeAttribute.NUM_BALL_COMBINE_ATTRIBS + i)] =
                     GameParams.instance.get(GameParams.ParameterRef.AI_FIND_BALL_WEIGHT_DUDE_DEADLY_BALL);
 
                 // Dudes
@@ -123,11 +119,11 @@ namespace meta.game
                     GameParams.instance.get(GameParams.ParameterRef.AI_CHASE_PLAYER_WEIGHT_DUDE);
 
                 // Dudes + Ball
-                _ChasePlayerHeuristicWeights[(int)(attrib + (int)AINodeAttribute.NUM_BALL_COMBINE_ATTRIBS + i)] =
+                _ChasePlayerHeuristicWeights[(int)(attrib + (int)NodeAttribute.NUM_BALL_COMBINE_ATTRIBS + i)] =
                     GameParams.instance.get(GameParams.ParameterRef.AI_CHASE_PLAYER_WEIGHT_DUDE_BALL);
 
                 // Dudes + Deadly Ball
-                _ChasePlayerHeuristicWeights[(int)(attrib + 2 * (int)AINodeAttribute.NUM_BALL_COMBINE_ATTRIBS + i)] =
+                _ChasePlayerHeuristicWeights[(int)(attrib + 2 * (int)NodeAttribute.NUM_BALL_COMBINE_ATTRIBS + i)] =
                     GameParams.instance.get(GameParams.ParameterRef.AI_CHASE_PLAYER_WEIGHT_DUDE_DEADLY_BALL);
             }
         }
@@ -292,7 +288,7 @@ namespace meta.game
         /// runs, then one step of the traversal state machine, which writes controlState for this
         /// frame.
         /// </summary>
-        public override void Update(BaseGameComponent game, GameTime gameTime, ref engine.input.AI.ControlState controlState)
+        public override void Update(BaseGameComponent game, GameTime gameTime, ref AI.ControlState controlState)
         {
             // ===========================================  Temporary Actions  =================================================
 
@@ -421,7 +417,7 @@ namespace meta.game
 
                 case TraversingPathToBallState.ApplyingInput:
                     {
-                        engine.input.AI.AILink link = GetCurrentPathLink();
+                        AI.AILink link = GetCurrentPathLink();
                         int numInputFrames = link.InputFrames.Count;
 
                         // Safety check for when we jump really high
@@ -480,7 +476,7 @@ namespace meta.game
             }
         }
 
-        private engine.input.AI.AILink GetCurrentPathLink()
+        private AI.AILink GetCurrentPathLink()
         {
             return _CurrentPath[_CurrentPathNode].Inputs[_CurrentPathLinkIndex];
         }
@@ -513,7 +509,7 @@ namespace meta.game
 
 
         // Returns true when we have arrived
-        private bool MoveTowardsLocation(float current, float goal, float threshold, ref engine.input.AI.ControlState controlState)
+        private bool MoveTowardsLocation(float current, float goal, float threshold, ref AI.ControlState controlState)
         {
             // The threshold is exclusive, and the stick is left untouched on arrival.
             if (Math.Abs(current - goal) < threshold)
@@ -549,7 +545,7 @@ namespace meta.game
         private void StartNextPathLink()
         {
             _CurrentPathNode++;
-            List<engine.input.AI.AILink> links = _CurrentPath[_CurrentPathNode].Inputs;
+            List<AI.AILink> links = _CurrentPath[_CurrentPathNode].Inputs;
             // Each path connection can hold several recorded links; one of them is picked at
             // random.
             _CurrentPathLinkIndex = BaseGameComponent.rand.Next(links.Count);
@@ -605,7 +601,7 @@ namespace meta.game
         {
             for (int i = 0; i < _BallIndexArray.Length; i++)
             {
-                _GoalBall = (Ball)BaseGameComponent.instance.game_objects[(int)engine.models.e_game_object_type.BALL + i];
+                _GoalBall = (Ball)BaseGameComponent.instance.game_objects[(int)e_object_type.BALL_START + i];
                 if (IsGoalBallValid() == true && platformID == _GoalBall.FindPlatformUnderneathObject(BaseGameComponent.instance.selected_stage.Platforms))
                 {
                     return true;

@@ -7,7 +7,7 @@ namespace meta.game {
 	/// Wraps the XACT audio engine. It plays music as a single cue and sound effects from a fixed
 	/// pool of 16 slots, where each slot's array index is its handle.
 	/// </summary>
-	class SoundManager {
+	public class SoundManager {
 		private static AudioEngine _audio_engine;
 		private static WaveBank _sound_wave_bank;
 		private static SoundBank _sfx_sound_bank;
@@ -200,7 +200,7 @@ namespace meta.game {
 		/// <summary>
 		/// Same as above, but no finish callback is set on this call.
 		/// </summary>
-		public int playSound(e_sound_type sound, AudioEmitter audio_emitter) {
+		public int playSound(e_sound_type sound, AudioEmitter audio_emitter = null) {
 			SoundInstance sound_instance = availableSoundInstance();
 			
 			if (sound_instance != null) {

@@ -1,5 +1,3 @@
-using engine.content_aliases;
-using engine.resource_aliases;
 using Microsoft.Xna.Framework.Graphics;
 using meta.game;
 using Microsoft.Xna.Framework;

@@ -69,7 +69,7 @@ namespace meta.game
             
             BaseGameComponent.instance.setRichPresence(e_presence_modes.AT_MENU);
 
-            if(last == e_component_type.INTRO) {
+            if(last == e_component_type.LOADING_SCREEN) {
                 _start_state = e_start_state.PRESCREEN;
                 StartPrescreenSwoopIn();
             } else {

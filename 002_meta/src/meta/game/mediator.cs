@@ -8,18 +8,19 @@ namespace meta.game
         DUDE2,
         DUDE3,
         DUDE4,
-        DUDE_BALL1,
+        DUDE1_BALL,
         DUDE_BALL2,
         DUDE_BALL3,
         DUDE_BALL4,
-        DUDE_DEADLY_BALL1,
+        DUDE1_DEADLY_BALL,
         DUDE_DEADLY_BALL2,
         DUDE_DEADLY_BALL3,
         DUDE_DEADLY_BALL4,
         /// <summary>
-        /// NUM is the count of entries above and must stay last.
+        /// NUM_VALUES is the count of entries above; only the group size below may follow it.
         /// </summary>
-        NUM
+        NUM_VALUES,
+        NUM_BALL_COMBINE_ATTRIBS = DUDE1_BALL - DUDE1
     }
 
     public enum e_game_type

@@ -1,0 +1,119 @@
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using System.Threading;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
+using meta.game;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+[assembly: InternalsVisibleTo("tests")]
+
+namespace tests
+{
+    /// <summary>
+    /// Runs the real game for tests, stepped frame by frame at 60 frames a second. One thread owns
+    /// every game window and its GL context, so all game work goes through Run.
+    /// </summary>
+    public static class GameHarness
+    {
+        static readonly BlockingCollection<Action> _work = new BlockingCollection<Action>();
+        static Thread _thread;
+
+        static void run_on_game_thread(Action action)
+        {
+            lock (_work)
+            {
+                if (_thread == null)
+                {
+                    _thread = new Thread(() => { foreach (Action a in _work.GetConsumingEnumerable()) a(); });
+                    _thread.IsBackground = true;
+                    _thread.Start();
+                }
+            }
+            Exception failure = null;
+            using (ManualResetEventSlim done = new ManualResetEventSlim())
+            {
+                _work.Add(() => { try { action(); } catch (Exception e) { failure = e; } finally { done.Set(); } });
+                done.Wait();
+            }
+            if (failure != null) ExceptionDispatchRethrow(failure);
+        }
+
+        static void ExceptionDispatchRethrow(Exception e)
+        {
+            System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e).Throw();
+        }
+
+        /// <summary>
+        /// Starts a fresh game (Initialize and LoadContent: the loading screen), hands it to the
+        /// body and closes it afterwards.
+        /// </summary>
+        public static void Run(Action<SteppedGame> body)
+        {
+            run_on_game_thread(() =>
+            {
+                using (SteppedGame game = new SteppedGame())
+                {
+                    game.RunOneFrame();
+                    body(game);
+                }
+            });
+        }
+    }
+
+    /// <summary>
+    /// The game with a clock the test controls and a keyboard the test presses.
+    /// </summary>
+    public class SteppedGame : BaseGameComponent
+    {
+        static readonly TimeSpan FRAME = TimeSpan.FromTicks(166667);
+        TimeSpan _total;
+
+        static List<Keys> keys
+        {
+            get { return (List<Keys>)typeof(Keyboard).GetField("_keys", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null); }
+        }
+
+        public void Step(int frames = 1)
+        {
+            for (int i = 0; i < frames; i++)
+            {
+                _total += FRAME;
+                GameTime time = new GameTime(_total, FRAME);
+                Update(time);
+                Draw(time);
+            }
+        }
+
+        /// <summary>
+        /// Holds the keys down for a few frames, then lets go for a few.
+        /// </summary>
+        public void Press(params Keys[] pressed)
+        {
+            keys.AddRange(pressed);
+            Step(3);
+            foreach (Keys k in pressed) keys.Remove(k);
+            Step(3);
+        }
+
+        public void Hold(Keys key) { keys.Add(key); }
+        public void Release(Keys key) { keys.Remove(key); }
+
+        /// <summary>
+        /// Steps until the condition holds, failing after the given number of frames.
+        /// </summary>
+        public void StepUntil(Func<bool> condition, int max_frames, string what)
+        {
+            for (int i = 0; i < max_frames; i++)
+            {
+                if (condition()) return;
+                Step();
+            }
+            Assert.True(condition(), "timed out waiting for " + what);
+        }
+    }
+}
