@@ -23,7 +23,7 @@ namespace tests
         static readonly BlockingCollection<Action> _work = new BlockingCollection<Action>();
         static Thread _thread;
 
-        static void run_on_game_thread(Action action)
+        public static void OnGameThread(Action action)
         {
             lock (_work)
             {
@@ -54,7 +54,7 @@ namespace tests
         /// </summary>
         public static void Run(Action<SteppedGame> body)
         {
-            run_on_game_thread(() =>
+            OnGameThread(() =>
             {
                 using (SteppedGame game = new SteppedGame())
                 {
