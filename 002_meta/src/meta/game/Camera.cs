@@ -1,3 +1,4 @@
+using System;
 using Microsoft.Xna.Framework;
 
 namespace meta.game
@@ -15,15 +16,24 @@ namespace meta.game
         public float zoom { get { return _zoom; } set { _zoom = value; } }
 
         /// <summary>
-        /// Maps a world rectangle onto the 1280x720 back buffer.
+        /// Maps a world rectangle onto the 1280x720 back buffer. Both edges are rounded and the size
+        /// is taken between them, so rectangles that touch in the world touch on screen.
         /// </summary>
         public Rectangle calculate_draw_rectangle(float x, float y, float width, float height)
         {
-            return new Rectangle(
-                (int)((x - _position.X) / _zoom + GameParams.preferred_screen_width / 2),
-                (int)((y - _position.Y) / _zoom + GameParams.preferred_screen_height / 2),
-                (int)(width / _zoom),
-                (int)(height / _zoom));
+            int left = screen_x(x);
+            int top = screen_y(y);
+            return new Rectangle(left, top, screen_x(x + width) - left, screen_y(y + height) - top);
+        }
+
+        int screen_x(float x)
+        {
+            return (int)Math.Round((x - _position.X) / _zoom + GameParams.preferred_screen_width / 2);
+        }
+
+        int screen_y(float y)
+        {
+            return (int)Math.Round((y - _position.Y) / _zoom + GameParams.preferred_screen_height / 2);
         }
     }
 }
