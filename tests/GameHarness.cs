@@ -76,14 +76,27 @@ namespace tests
             get { return (List<Keys>)typeof(Keyboard).GetField("_keys", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null); }
         }
 
+        /// <summary>
+        /// Runs frames: every one is updated; drawing, which is slow in software GL, happens every
+        /// half second of game time and on the last frame.
+        /// </summary>
         public void Step(int frames = 1)
         {
             for (int i = 0; i < frames; i++)
             {
-                _total += FRAME;
-                GameTime time = new GameTime(_total, FRAME);
-                Update(time);
+                frame(i % 30 == 29 || i == frames - 1);
+            }
+        }
+
+        void frame(bool draw)
+        {
+            _total += FRAME;
+            GameTime time = new GameTime(_total, FRAME);
+            Update(time);
+            if (draw && BeginDraw())
+            {
                 Draw(time);
+                EndDraw();
             }
         }
 
@@ -98,6 +111,33 @@ namespace tests
             Step(3);
         }
 
+        /// <summary>
+        /// True once something asked the game to close.
+        /// </summary>
+        public bool Exiting
+        {
+            get { return (bool)typeof(Game).GetField("_shouldExit", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(this); }
+        }
+
+        public e_component_type Screen { get { return current_component._type; } }
+
+        /// <summary>
+        /// Steps past the loading screen to the start menu's press-start prescreen.
+        /// </summary>
+        public void ToStartMenu()
+        {
+            StepUntil(() => Screen == e_component_type.START_MENU, 400, "the start menu");
+        }
+
+        /// <summary>
+        /// Waits for a screen change to finish and the new screen to take input.
+        /// </summary>
+        public void Await(e_component_type screen)
+        {
+            StepUntil(() => Screen == screen, 600, screen.ToString());
+            Step(70);
+        }
+
         public void Hold(Keys key) { keys.Add(key); }
         public void Release(Keys key) { keys.Remove(key); }
 
@@ -106,10 +146,9 @@ namespace tests
         /// </summary>
         public void StepUntil(Func<bool> condition, int max_frames, string what)
         {
-            for (int i = 0; i < max_frames; i++)
+            for (int i = 0; i < max_frames && !condition(); i++)
             {
-                if (condition()) return;
-                Step();
+                frame(i % 30 == 29);
             }
             Assert.True(condition(), "timed out waiting for " + what);
         }
