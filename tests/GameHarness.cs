@@ -138,6 +138,48 @@ namespace tests
             Step(70);
         }
 
+        /// <summary>
+        /// Sets a tuning value as the tuning menu would.
+        /// </summary>
+        public static void SetParam(GameParams.ParameterRef param, float value)
+        {
+            object[] all = (object[])typeof(GameParams).GetField("_params", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(GameParams.instance);
+            FieldInfo field = all[(int)param].GetType().GetField("value");
+            field.SetValue(all[(int)param], Convert.ChangeType(value, field.FieldType));
+        }
+
+        /// <summary>
+        /// A private field of one of the game's objects.
+        /// </summary>
+        public static T Field<T>(object owner, string name)
+        {
+            return (T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
+        }
+
+        /// <summary>
+        /// Seats the players (a null difficulty is a human) and starts a match on the stage.
+        /// </summary>
+        public MainGameComponent StartMatch(e_game_type type, Stage stage, params AIDifficulty?[] seats)
+        {
+            game_type = type;
+            for (int i = 0; i < 4; i++)
+            {
+                game_objects[i].deactivate();
+            }
+            for (int i = 0; i < seats.Length; i++)
+            {
+                ((Dude)game_objects[i]).set_player(i % 2 == 0 ? e_team.ANGEL : e_team.DEVIL, (e_model)(i / 2));
+                game_objects[i].activate();
+                if (seats[i] != null)
+                {
+                    engine.input.c_input_manager.ActivateAIPlayer((PlayerIndex)i, GetAILogic(i), seats[i].Value);
+                }
+            }
+            selected_stage = stage;
+            start_component(e_component_type.MAIN_GAME);
+            return (MainGameComponent)current_component;
+        }
+
         public void Hold(Keys key) { keys.Add(key); }
         public void Release(Keys key) { keys.Remove(key); }
 
