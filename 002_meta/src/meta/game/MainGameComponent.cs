@@ -722,11 +722,16 @@ namespace meta.game
                 _scores[i] = 0;
                 _respawn_timers[i] = 0;
             }
+            // the old stage's balls and platform ids are done with
             foreach (GameObject obj in game.game_objects)
             {
                 if (obj is Ball)
                 {
-                    obj.hideObject();
+                    obj.deactivate();
+                }
+                else if (obj is Dude)
+                {
+                    obj.reset();
                 }
             }
         }
