@@ -114,7 +114,7 @@ namespace tests
         /// <summary>
         /// True once something asked the game to close.
         /// </summary>
-        public bool Exiting
+        public bool ExitRequested
         {
             get { return (bool)typeof(Game).GetField("_shouldExit", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(this); }
         }

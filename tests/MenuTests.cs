@@ -69,7 +69,7 @@ namespace tests
                 game.Press(Keys.Space);
                 Assert.IsType<BuyScreenComponent>(game.current_component);
                 game.Press(Keys.X);                // nobody may buy: the marketplace sells nothing
-                Assert.True(game.Exiting);
+                Assert.True(game.ExitRequested);
             });
             GameHarness.Run(game =>
             {
@@ -78,7 +78,7 @@ namespace tests
                 for (int i = 0; i < 3; i++) game.Press(Keys.Down);
                 game.Press(Keys.Space);
                 game.Press(Keys.Back);
-                Assert.True(game.Exiting);
+                Assert.True(game.ExitRequested);
             });
         }
 
@@ -94,7 +94,7 @@ namespace tests
                     game.Press(Keys.Enter);
                     for (int i = 0; i < 3; i++) game.Press(Keys.Down);
                     game.Press(Keys.Space);
-                    Assert.True(game.Exiting);
+                    Assert.True(game.ExitRequested);
                 }
                 finally
                 {
