@@ -21,6 +21,7 @@ namespace tests
         {
             GameHarness.Run(game =>
             {
+                SoundManager.instance.stopAll();    // the loading screen's sound
                 foreach (SoundManager.e_sound_type sound in Enum.GetValues(typeof(SoundManager.e_sound_type)))
                 {
                     int handle = SoundManager.instance.playSound(sound);

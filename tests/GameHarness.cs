@@ -84,11 +84,11 @@ namespace tests
         {
             for (int i = 0; i < frames; i++)
             {
-                frame(i % 30 == 29 || i == frames - 1);
+                Frame(i % 30 == 29 || i == frames - 1);
             }
         }
 
-        void frame(bool draw)
+        public void Frame(bool draw)
         {
             _total += FRAME;
             GameTime time = new GameTime(_total, FRAME);
@@ -190,7 +190,7 @@ namespace tests
         {
             for (int i = 0; i < max_frames && !condition(); i++)
             {
-                frame(i % 30 == 29);
+                Frame(i % 30 == 29);
             }
             Assert.True(condition(), "timed out waiting for " + what);
         }
