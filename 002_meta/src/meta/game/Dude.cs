@@ -406,7 +406,8 @@ namespace meta.game
 			m_vPrevPos = m_vPos;
 			m_vPrevStickPos = m_vStickPos;
 			m_vStickPos.X = engine.input.c_input_manager.controller(m_controlling_player).ThumbStickLeftX;
-			m_vStickPos.Y = engine.input.c_input_manager.controller(m_controlling_player).ThumbStickLeftY;
+			// A pad reports up as positive Y; the world's Y grows downward.
+			m_vStickPos.Y = -engine.input.c_input_manager.controller(m_controlling_player).ThumbStickLeftY;
 			// Records the largest stick movement between frames. It is kept until the stick has
 			// stayed nearly still (under 0.01 per frame) for throwStickTimerWait ms, so a quick
 			// flick still counts when the trigger is pulled a moment later.
