@@ -92,7 +92,6 @@ namespace meta.game
         int _win_banner_timer;
 
         Stage _previous_stage;
-        e_transition_type _transition_type;
         int _transition_timer;
         Vector2 _transition_offset;
         Vector2 _transition_camera_start;
@@ -336,8 +335,7 @@ namespace meta.game
                 return;
             }
 
-            PlayerIndex pressed_by = PlayerIndex.One;
-            if (pausable() && c_input_manager.StartPressed(ref pressed_by))
+            if (pausable() && c_input_manager.StartPressed())
             {
                 pauseGame(true);
                 return;
@@ -707,7 +705,6 @@ namespace meta.game
                 (world == e_stage_type.HEAVEN_STAGE ? e_stage_type.EARTH_STAGE : e_stage_type.HELL_STAGE);
 
             _state = e_match_state.STAGE_TRANSITION;
-            _transition_type = type;
             _transition_timer = (int)GameParams.instance.get(GameParams.ParameterRef.STAGE_TRANSITION_TIME);
             // the next world is drawn a stage above or below the current one
             _transition_offset = new Vector2(0, type == e_transition_type.UP ? -2048 : 2048);
