@@ -405,13 +405,7 @@ namespace meta.game
         /// </summary>
         void update_world(GameTime game_time)
         {
-            foreach (CloudParticle particle in _cloud_particles)
-            {
-                if (particle.active)
-                {
-                    particle.update(game_time);
-                }
-            }
+            update_particles(game_time);
             foreach (Doodad doodad in _doodads)
             {
                 doodad.update(game_time);
@@ -419,6 +413,28 @@ namespace meta.game
             BaseGameComponent.instance.selected_stage.update(game_time);
             _camera.update(game_time, tracked_objects());
             _audio_listener.Position = new Vector3(_camera.position, 0);
+        }
+
+        void update_particles(GameTime game_time)
+        {
+            foreach (CloudParticle particle in _cloud_particles)
+            {
+                if (particle.active)
+                {
+                    particle.update(game_time);
+                }
+            }
+        }
+
+        void draw_particles(SpriteBatch sprite_batch, Camera camera)
+        {
+            foreach (CloudParticle particle in _cloud_particles)
+            {
+                if (particle.active)
+                {
+                    particle.draw(sprite_batch, camera);
+                }
+            }
         }
 
         /// <summary>
@@ -841,13 +857,7 @@ namespace meta.game
                     break;
             }
 
-            foreach (CloudParticle particle in _cloud_particles)
-            {
-                if (particle.active)
-                {
-                    particle.update(game_time);
-                }
-            }
+            update_particles(game_time);
         }
 
         public override void draw(SpriteBatch sprite_batch)
@@ -912,13 +922,7 @@ namespace meta.game
                     obj.Draw(sprite_batch, _camera);
                 }
             }
-            foreach (CloudParticle particle in _cloud_particles)
-            {
-                if (particle.active)
-                {
-                    particle.draw(sprite_batch, _camera);
-                }
-            }
+            draw_particles(sprite_batch, _camera);
 
             // each player's name scroll over his head
             for (int i = 0; i < 4; i++)
@@ -965,13 +969,7 @@ namespace meta.game
 
             Camera screen = new Camera();
             screen.position = new Vector2(GameParams.preferred_screen_width / 2, GameParams.preferred_screen_height / 2);
-            foreach (CloudParticle particle in _cloud_particles)
-            {
-                if (particle.active)
-                {
-                    particle.draw(sprite_batch, screen);
-                }
-            }
+            draw_particles(sprite_batch, screen);
 
             if (_end_state == e_end_state.FADE_OUT)
             {
