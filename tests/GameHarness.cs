@@ -41,6 +41,20 @@ namespace tests
             if (failure != null) ExceptionDispatchRethrow(failure);
         }
 
+        /// <summary>
+        /// Each test's game loads the sound banks anew; the last game's are released here, before
+        /// the next game loads, so the OpenAL buffers they free are not freed again later by the
+        /// garbage collector while the next game uses the same ids.
+        /// </summary>
+        static void ReleaseAudio()
+        {
+            SoundManager.instance.stopAll();
+            foreach (string name in new[] { "_sfx_sound_bank", "_music_sound_bank", "_sound_wave_bank", "_audio_engine" })
+            {
+                ((IDisposable)typeof(SoundManager).GetField(name, BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Dispose();
+            }
+        }
+
         static void ExceptionDispatchRethrow(Exception e)
         {
             System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e).Throw();
@@ -57,7 +71,8 @@ namespace tests
                 using (SteppedGame game = new SteppedGame())
                 {
                     game.RunOneFrame();
-                    body(game);
+                    try { body(game); }
+                    finally { ReleaseAudio(); }
                 }
             });
         }
@@ -92,6 +107,7 @@ namespace tests
         {
             _total += FRAME;
             GameTime time = new GameTime(_total, FRAME);
+            FrameworkDispatcher.Update();
             Update(time);
             if (draw && BeginDraw())
             {
