@@ -137,42 +137,58 @@ namespace tests
                     dude.Update(time);
                 };
 
-                each_stage((name, stage, src) =>
+                // every size a dude grows to, up to the max power of sudden death
+                float small_height = dude._height;
+                for (int power = 0; power <= (int)GameParams.instance.get(GameParams.ParameterRef.DUDE_MAX_POWER); power++)
                 {
-                    foreach (AILink link in stage.platform_links)
+                    if (power > 0)
                     {
-                        count++;
-                        // stand on the start platform at the link's start, as a bot does before replaying it
-                        dude.SetPos(link.StartPosition);
-                        dude.m_vVel = Vector2.Zero;
-                        for (int i = 0; i < 4; i++)
+                        dude.add_to_power(1);
+                        for (int i = 0; i < 40; i++)
                         {
+                            dude.SetPos(new Vector2(1000, 0));
                             frame(new ControlState());
-                            stage.checkCollisions(dude, 0.16f);
-                        }
-                        bool standing = dude.isOnPlatform && dude.CurrentPlatformID == link.StartPlatformID;
-                        dude.m_vVel = link.StartVelocity;
-
-                        // the frames, then standing still: one landing, right after the frames, on the end platform
-                        int landed_at = -1, landings = 0;
-                        uint landed_on = 0;
-                        for (int i = 0; i < link.InputFrames.Count + 30; i++)
-                        {
-                            frame(i < link.InputFrames.Count ? link.InputFrames[i] : new ControlState());
-                            if (dude.LandedOnPlatformThisFrame && landings++ == 0)
-                            {
-                                landed_at = i;
-                                landed_on = dude.CurrentPlatformID;
-                            }
-                            stage.checkCollisions(dude, 0.16f);
-                        }
-                        if (!standing || landings != 1 || landed_on != link.EndPlatformID || landed_at > link.InputFrames.Count || !dude.isOnPlatform)
-                        {
-                            failures.Add(string.Format("{0}: {1} to {2} from {3} landed {4} times, first on {5} at frame {6} of {7}",
-                                name, link.StartPlatformID, link.EndPlatformID, link.StartPosition.X, landings, landed_on, landed_at, link.InputFrames.Count));
                         }
                     }
-                });
+                    each_stage((name, stage, src) =>
+                    {
+                        foreach (AILink link in stage.platform_links)
+                        {
+                            count++;
+                            // stand on the start platform at the link's start, as a bot does before
+                            // replaying it; a grown dude stands as much higher as it is taller
+                            dude.SetPos(link.StartPosition - new Vector2(0, dude._height - small_height));
+                            dude.m_vVel = Vector2.Zero;
+                            for (int i = 0; i < 4; i++)
+                            {
+                                frame(new ControlState());
+                                stage.checkCollisions(dude, 0.16f);
+                            }
+                            bool standing = dude.isOnPlatform && dude.CurrentPlatformID == link.StartPlatformID;
+                            dude.m_vVel = link.StartVelocity;
+
+                            // the frames, then standing still: one landing, on the end platform; at power 0
+                            // right after the frames (a bigger dude may take a little longer to clear an edge)
+                            int landed_at = -1, landings = 0;
+                            uint landed_on = 0;
+                            for (int i = 0; i < link.InputFrames.Count + 30; i++)
+                            {
+                                frame(i < link.InputFrames.Count ? link.InputFrames[i] : new ControlState());
+                                if (dude.LandedOnPlatformThisFrame && landings++ == 0)
+                                {
+                                    landed_at = i;
+                                    landed_on = dude.CurrentPlatformID;
+                                }
+                                stage.checkCollisions(dude, 0.16f);
+                            }
+                            if (!standing || landings != 1 || landed_on != link.EndPlatformID || (power == 0 && landed_at > link.InputFrames.Count) || !dude.isOnPlatform)
+                            {
+                                failures.Add(string.Format("{0}: {1} to {2} from {3} at power {8} landed {4} times, first on {5} at frame {6} of {7}",
+                                    name, link.StartPlatformID, link.EndPlatformID, link.StartPosition.X, landings, landed_on, landed_at, link.InputFrames.Count, power));
+                            }
+                        }
+                    });
+                }
                 Assert.NotEqual(0, count);
                 Assert.Empty(failures);
             });
