@@ -58,9 +58,8 @@ namespace engine.ui
             }
             else if (c_input_manager.DownPressed())
             {
-                // Uses the array length, not the number registered, so unfilled slots can be
-                // selected and give null.
-                set_selection(Math.Min(_current_selection_index + 1, _menu_items.Length - 1));
+                // Stops at the last registered item, so unfilled slots are never selected.
+                set_selection(Math.Min(_current_selection_index + 1, _free_menu_item - 1));
             }
             else if (c_input_manager.APressed())
             {
@@ -79,7 +78,7 @@ namespace engine.ui
             }
             else if (c_input_manager.controller(controller).DownPressed)
             {
-                set_selection(Math.Min(_current_selection_index + 1, _menu_items.Length - 1));
+                set_selection(Math.Min(_current_selection_index + 1, _free_menu_item - 1));
             }
             else if (c_input_manager.controller(controller).APressed)
             {

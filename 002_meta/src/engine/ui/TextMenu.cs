@@ -39,12 +39,12 @@ namespace engine.ui {
 				end_index = _menu_items.Length;
 			} else {
 				// Near the end of the list the window is pinned to the last items; otherwise it
-				// starts about half a window above the selection, never below 0. Example: max 4,
-				// selection 0 gives start 0 and end 3.
-				start_index = _current_selection_index > (_menu_items.Length - (_max_visible_items / 2) + 1)
+				// starts half a window above the selection, never below 0. Example: max 4,
+				// selection 0 gives start 0 and end 4.
+				start_index = _current_selection_index > (_menu_items.Length - _max_visible_items + (_max_visible_items / 2))
 					? _menu_items.Length - _max_visible_items
-					: System.Math.Max(_current_selection_index - (_max_visible_items / 2) - 1, 0);
-				end_index = start_index + _max_visible_items - 1;
+					: System.Math.Max(_current_selection_index - (_max_visible_items / 2), 0);
+				end_index = start_index + _max_visible_items;
 			}
 			
 			for (int i = start_index; i < end_index; i++) {
