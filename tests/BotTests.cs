@@ -1,3 +1,6 @@
+using System.Collections.Generic;
+using System.Linq;
+using AI;
 using Microsoft.Xna.Framework;
 using engine.input;
 using meta.game;
@@ -101,6 +104,46 @@ namespace tests
                 }
             }
             return tally;
+        }
+
+        /// <summary>
+        /// The nav search on platforms 0 to 3 in a row, linked 0-1, 0-2, 1-0, 2-3 and 3-0.
+        /// </summary>
+        [Fact]
+        public void NavSearchLeavesTheStartPlatformForTheGoalAndKeepsThePathThatReachesIt()
+        {
+            GameHarness.Run(game =>
+            {
+                List<Platform> platforms = new List<Platform>();
+                for (uint i = 0; i < 4; i++) platforms.Add(new Platform(i * 300, 500, 200, 20, false, i));
+                List<AILink> links = new List<AILink>();
+                foreach (uint[] ends in new[] { new uint[] { 0, 1 }, new uint[] { 0, 2 }, new uint[] { 1, 0 }, new uint[] { 2, 3 }, new uint[] { 3, 0 } })
+                {
+                    AILink link = new AILink(0);
+                    link.StartPlatformID = ends[0];
+                    link.EndPlatformID = ends[1];
+                    links.Add(link);
+                }
+                AINavManager nav = new AINavManager();
+                nav.Construct(platforms, links);
+                float[] heuristic = new float[(int)NodeAttribute.NUM_VALUES];
+                List<AINodeConnection> path = new List<AINodeConnection>();
+
+                // every platform costs the same: the goal is the nearest other one, even from platform 0
+                Assert.True(nav.FindPathHeuristic(ref path, heuristic, 2, 0, PlayerIndex.One));
+                Assert.Equal(new[] { platforms[1] }, path.Select(c => c.Destination.Platform));
+
+                // with two balls on each of 1, 2 and 3 the dead end 0-2-3 sums less than the path to
+                // the goal, platform 1, but does not reach it
+                for (int i = 1; i < 4; i++)
+                {
+                    nav.SetNodeAttribute(i, NodeAttribute.BALL);
+                    nav.SetNodeAttribute(i, NodeAttribute.BALL);
+                }
+                heuristic[(int)NodeAttribute.BALL] = -100;
+                Assert.True(nav.FindPathHeuristic(ref path, heuristic, 2, 0, PlayerIndex.One));
+                Assert.Equal(new[] { platforms[1] }, path.Select(c => c.Destination.Platform));
+            });
         }
 
         [Fact]

@@ -164,10 +164,9 @@ namespace meta.game
             _Root = _Nodes[startID];
             
             // Set all the costs, and find the cheapest node to set as the goal, favouring whichever one is closer to the starting point
-            CalculateCost(Nodes[0], heuristicValue, playerIndex);
-            AINavNode goalNode = Nodes[0];
-            float goalNodeCost = CalculateDistanceCost(_Root, Nodes[0]);
-            for (int i = 1; i < Nodes.Count; i++)
+            AINavNode goalNode = null;
+            float goalNodeCost = 0;
+            for (int i = 0; i < Nodes.Count; i++)
             {
                 if (i != startID && Nodes[i].Connections.Count != 0)
                 {
@@ -176,7 +175,7 @@ namespace meta.game
 
                     // Add the distance cost and keep the cheapest node
                     float calculatedNodeCost = CalculateDistanceCost(_Root, Nodes[i]);
-                    if ((Nodes[i].Cost + calculatedNodeCost) < (goalNode.Cost + goalNodeCost))
+                    if (goalNode == null || (Nodes[i].Cost + calculatedNodeCost) < (goalNode.Cost + goalNodeCost))
                     {
                         goalNode = Nodes[i];
                         goalNodeCost = calculatedNodeCost;
@@ -246,8 +245,9 @@ namespace meta.game
             // If we reached the end of this paths depth
             if (depth == 0)
             {
-                // Check if this pass was the best, save if it was
-                if (currentCost < bestCost)
+                // Check if this pass was the best, save if it was; once a path reaches the goal,
+                // partial paths no longer replace it
+                if (!goalFound && currentCost < bestCost)
                 {
                     SaveBestPath(bestPath, currentPath);
                     return currentCost;
