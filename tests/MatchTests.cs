@@ -62,6 +62,26 @@ namespace tests
         }
 
         [Fact]
+        public void MaxPowerGrowsNoFurtherWhenTheBallHits()
+        {
+            GameHarness.Run(game =>
+            {
+                // the bot never catches, so every ball thrown at it hits
+                game.StartMatch(e_game_type.FREE_FOR_ALL, earth(1), null, AIDifficulty.Easy);
+                Dude player = (Dude)game.game_objects[0];
+                Dude bot = (Dude)game.game_objects[1];
+                game.Step(120);
+
+                // a dude kept at max power, as in sudden death, stays at max when his ball hits
+                player.SetDudePowerToMax();
+                game.StepUntil(() => player.power == 3, 120, "max power");
+                throw_at(game, 1, player, bot, false);
+                game.StepUntil(() => bot.isHit(), 20, "the hit");
+                Assert.Equal(3, player.power);
+            });
+        }
+
+        [Fact]
         public void BallNeverHitsItsThrowerBeforeLeavingHim()
         {
             GameHarness.Run(game =>

@@ -248,9 +248,13 @@ namespace meta.game
 			m_carried_ball = null;
 		}
 
+		/// <summary>
+		/// Power never rises past DUDE_MAX_POWER, even for a dude that keeps max power after a
+		/// throw.
+		/// </summary>
 		public void add_to_power(int power)
 		{
-			if (!m_alive)
+			if (!m_alive || m_power >= GameParams.instance.get(GameParams.ParameterRef.DUDE_MAX_POWER))
 			{
 				return;
 			}
@@ -449,7 +453,7 @@ namespace meta.game
 				throwBall();
             }
 
-            if ( m_carried_ball == null && engine.input.c_input_manager.controller(m_controlling_player).RightTriggerPressed )
+            else if ( m_carried_ball == null && engine.input.c_input_manager.controller(m_controlling_player).RightTriggerPressed )
             {
                 if (_catchCooldownTimer <= 0 && _catchWindowTimer <= 0)
                 {
@@ -516,6 +520,7 @@ namespace meta.game
                     if( aJustPressed )
                     {
                         m_vVel.Y = 0;
+                        m_glidedNum++;
                     }
 				    // Cancels DUDE_GLIDE_FACTOR of gravity while gliding. A factor of 1 would mean
 				    // no fall acceleration.
