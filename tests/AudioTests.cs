@@ -39,6 +39,9 @@ namespace tests
                     Assert.True(((Cue)typeof(SoundManager).GetField("_music_instance", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).IsPlaying, music.ToString());
                     SoundManager.instance.setMusicVolume(0.5f);
                 }
+                Cue track = (Cue)typeof(SoundManager).GetField("_music_instance", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+                SoundManager.instance.playMusic(SoundManager.e_music_type.NONE);    // no track: the last one stops
+                Assert.False(track.IsPlaying);
                 SoundManager.instance.stopAll();
                 Assert.False(cue_of(hum).IsPlaying);
             });

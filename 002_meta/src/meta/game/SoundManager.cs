@@ -173,7 +173,7 @@ namespace meta.game {
 		}
 		
 		/// <summary>
-		/// Returns the slot handle. When all slots are busy, nothing plays and 0 is returned. A
+		/// Returns the slot handle. When all slots are busy, nothing plays and -1 is returned. A
 		/// sound type with no cue mapping throws instead of failing quietly.
 		/// </summary>
 		public int playSound(e_sound_type sound, AudioEmitter audio_emitter, SoundInstanceFinished sif) {
@@ -194,7 +194,7 @@ namespace meta.game {
 				}
 			}
 			
-			return 0;
+			return -1;
 		}
 		
 		/// <summary>
@@ -216,14 +216,15 @@ namespace meta.game {
 				}
 			}
 			
-			return 0;
+			return -1;
 		}
 		
 		/// <summary>
-		/// handle must be a value returned by playSound, in the range 0 to 15.
+		/// handle must be a value returned by playSound: 0 to 15, or -1 when nothing played.
 		/// </summary>
 		public void stopSound(int handle) {
-			_sound_instances[handle].stop();
+			if (handle != -1)
+				_sound_instances[handle].stop();
 		}
 		
 		/// <summary>
@@ -238,7 +239,9 @@ namespace meta.game {
 			}
 			_current_music_type = music_type;
 			_music_instance = cueFromMusicType(music_type);
-			_music_instance.Play();;
+			// NONE has no cue: the current track is stopped and nothing plays.
+			if (_music_instance != null)
+				_music_instance.Play();
 		}
 		
 		/// <summary>
