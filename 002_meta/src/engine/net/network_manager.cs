@@ -164,13 +164,21 @@ namespace engine.net
 
         /// <summary>
         /// Runs on an async completion; if cancel_search cleared the task first, EndFind is never
-        /// called and the user callback never fires.
+        /// called and the user callback never fires. A failed search leaves no open sessions.
         /// </summary>
         static void session_search_complete( IAsyncResult result )
         {
             if ( _current_task == e_task.SEARCHING )
             {
-                _open_sessions = NetworkSession.EndFind(result);
+                try
+                {
+                    _open_sessions = NetworkSession.EndFind(result);
+                }
+                catch ( NetworkException e )
+                {
+                    Console.WriteLine("Failed to find sessions because: " + e.Message);
+                    _open_sessions = null;
+                }
                 _current_task = e_task.NONE;
                 _on_complete_callback();
             }
