@@ -50,11 +50,10 @@ namespace meta.game
         {
             if (_rampInAlphaTimer > 0)
             {
-                // Alpha is computed before the timer is decremented. With a duration of 1000,
-                // alpha is 0 on the first frame and 0.25 once the timer reaches 750. The last
-                // value comes from the last positive timer, so alpha can stop slightly below 1.
-                _alpha = 1.0f - (float)_rampInAlphaTimer / (float)_rampInAlphaDuration;
+                // Alpha is computed after the timer is decremented. With a duration of 1000,
+                // alpha is 0.25 once the timer reaches 750, and 1 once it runs out.
                 _rampInAlphaTimer -= game_time.ElapsedGameTime.Milliseconds;
+                _alpha = 1.0f - MathHelper.Max(_rampInAlphaTimer, 0) / (float)_rampInAlphaDuration;
             }
         }
 

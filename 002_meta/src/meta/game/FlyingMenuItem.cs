@@ -101,6 +101,7 @@ namespace meta.game
         public void SetInScale(float inScale)
         {
             _InScale = inScale;
+            SCALE_SPEED = (_InScale - _OutScale) / FLY_TIME;
         }
 
         public virtual void reset(bool in_position)
@@ -132,7 +133,7 @@ namespace meta.game
                 lScale = _scale;
             }
 
-            Color col = Color.White; 
+            Color col = Color.White * _alpha;
 
             sprite_batch.Draw(_texture, _current_pos, null, col, 0, _center_pos, lScale, SpriteEffects.None, 0);
             
@@ -216,8 +217,8 @@ namespace meta.game
 
             if (_rampInAlphaTimer > 0)
             {
-                _alpha = 1.0f - (float)_rampInAlphaTimer / (float)_rampInAlphaDuration;
                 _rampInAlphaTimer -= game_time.ElapsedGameTime.Milliseconds;
+                _alpha = 1.0f - Math.Max(_rampInAlphaTimer, 0) / (float)_rampInAlphaDuration;
             }
         }
         public void start_fly_in()

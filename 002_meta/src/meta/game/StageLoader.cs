@@ -45,9 +45,10 @@ namespace meta.game {
 			string level_file_path = "level_";
 			ContentManager manager = null;
 			
-			// Free the slot that is about to be reused before loading. With two slots, the stage
-			// loaded just before stays in memory.
-			if (_loaded_content[_next_content_index] != null) {
+			// Free the slot that is about to be reused before loading, unless the slot loaded just
+			// before holds the same manager. With two slots, the stage loaded just before stays in
+			// memory.
+			if (_loaded_content[_next_content_index] != null && _loaded_content[_next_content_index] != _loaded_content[(_next_content_index + MAX_CONTENT_COUNT - 1) % MAX_CONTENT_COUNT]) {
 				_loaded_content[_next_content_index].Unload(); 
 			}
 			
