@@ -16,6 +16,11 @@ namespace tests
             return SteppedGame.Field<Cue>(slots[handle], "_cue");
         }
 
+        static Cue music_cue()
+        {
+            return (Cue)typeof(SoundManager).GetField("_music_instance", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+        }
+
         [Fact]
         public void EverySoundAndTrackTheGameNamesPlays()
         {
@@ -36,10 +41,10 @@ namespace tests
                 {
                     if (music == SoundManager.e_music_type.NONE) continue;
                     SoundManager.instance.playMusic(music);
-                    Assert.True(((Cue)typeof(SoundManager).GetField("_music_instance", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).IsPlaying, music.ToString());
+                    Assert.True(music_cue().IsPlaying, music.ToString());
                     SoundManager.instance.setMusicVolume(0.5f);
                 }
-                Cue track = (Cue)typeof(SoundManager).GetField("_music_instance", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+                Cue track = music_cue();
                 SoundManager.instance.playMusic(SoundManager.e_music_type.NONE);    // no track: the last one stops
                 Assert.False(track.IsPlaying);
                 SoundManager.instance.stopAll();

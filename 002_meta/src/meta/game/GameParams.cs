@@ -613,10 +613,9 @@ namespace meta.game
         pos.Y = 180;
         // The drawing position starts at the top-left of the menu and moves down 20 pixels per
         // row; each row's grey shadow is one pixel down and right of it.
-        Vector2 shadow = pos;
         for (int i = start; i < end; i++)
         {
-          shadow = pos + Vector2.One;
+          Vector2 shadow = pos + Vector2.One;
           sprite_batch.DrawString(font, _params_list[i].ToString(), shadow, Color.Gray);
           // The selected row is drawn in red and the others in black.
           sprite_batch.DrawString(font, _params_list[i].ToString(), pos, (_current_param == i) ? Color.Red : Color.Black);
