@@ -13,7 +13,7 @@ using Xunit;
 namespace tests
 {
     /// <summary>
-    /// The 20 stages built from 002_meta/Content/stages by the pipeline extension, loaded through
+    /// The 20 stages built from meta/Content/stages by the pipeline extension, loaded through
     /// StageLoader and the game's readers.
     /// </summary>
     public class StageContentTests
@@ -25,9 +25,9 @@ namespace tests
         static string stages_dir()
         {
             string dir = AppContext.BaseDirectory;
-            while (!Directory.Exists(Path.Combine(dir, "002_meta/Content/stages")))
+            while (!Directory.Exists(Path.Combine(dir, "meta/Content/stages")))
                 dir = Path.GetDirectoryName(dir);
-            return Path.Combine(dir, "002_meta/Content/stages");
+            return Path.Combine(dir, "meta/Content/stages");
         }
 
         /// <summary>
