@@ -48,8 +48,8 @@ namespace meta.game
         {
             this.Connections = new List<AINodeConnection>();
             this.Platform = platform;
-            // Holds 13 attribute slots, all starting at 0.
-            this._NodeAttributes = new float[13];
+            // One attribute slot per NodeAttribute, all starting at 0.
+            this._NodeAttributes = new float[(int)NodeAttribute.NUM_VALUES];
         }
 
         /// <summary>

@@ -548,7 +548,7 @@ namespace meta.game
                         sprite_batch.Draw(player_textures[i][player_team_selections[i]], player_scroll_pos[i], c);
                     }
 
-                    if (player_team_selections[i] == 0)
+                    if (player_team_selections[i] == (int)e_team.ANGEL)
                     {
                         if (BaseGameComponent.instance.game_type == e_game_type.FREE_FOR_ALL)
                         {
@@ -582,7 +582,7 @@ namespace meta.game
                         }
 
                         // Draw the angel
-                        sprite_batch.Draw(Dude.angel_tex[player_color_selections[i]][selections_finalized[i] ? 3 : 0], player_character_pos[i], null, c, 0f, Vector2.Zero, BaseGameComponent.instance.game_type == e_game_type.FREE_FOR_ALL ? 1.1f : .75f, i == 1 || i == 3 ? SpriteEffects.None : SpriteEffects.FlipHorizontally, 0f);
+                        sprite_batch.Draw(Dude.angel_tex[player_color_selections[i]][selections_finalized[i] ? (int)e_frames.WIN : (int)e_frames.ALIVE], player_character_pos[i], null, c, 0f, Vector2.Zero, BaseGameComponent.instance.game_type == e_game_type.FREE_FOR_ALL ? 1.1f : .75f, i == 1 || i == 3 ? SpriteEffects.None : SpriteEffects.FlipHorizontally, 0f);
 
                         if (BaseGameComponent.instance.game_type == e_game_type.FREE_FOR_ALL)
                         {
@@ -590,7 +590,7 @@ namespace meta.game
                             player_character_pos[i].Y += 45;
                         }
                     }
-                    else if (player_team_selections[i] == 1)
+                    else if (player_team_selections[i] == (int)e_team.DEVIL)
                     {
                         if (BaseGameComponent.instance.game_type == e_game_type.FREE_FOR_ALL)
                         {
@@ -615,7 +615,7 @@ namespace meta.game
                         }
 
                         // Draw the devil
-                        sprite_batch.Draw(Dude.devil_tex[player_color_selections[i]][selections_finalized[i] ? 3 : 0], player_character_pos[i], null, c, 0f, Vector2.Zero, BaseGameComponent.instance.game_type == e_game_type.FREE_FOR_ALL ? 1.1f : .75f, i == 1 || i == 3 ? SpriteEffects.None : SpriteEffects.FlipHorizontally, 0f);
+                        sprite_batch.Draw(Dude.devil_tex[player_color_selections[i]][selections_finalized[i] ? (int)e_frames.WIN : (int)e_frames.ALIVE], player_character_pos[i], null, c, 0f, Vector2.Zero, BaseGameComponent.instance.game_type == e_game_type.FREE_FOR_ALL ? 1.1f : .75f, i == 1 || i == 3 ? SpriteEffects.None : SpriteEffects.FlipHorizontally, 0f);
 
                         if (BaseGameComponent.instance.game_type == e_game_type.FREE_FOR_ALL)
                         {
@@ -1026,9 +1026,9 @@ namespace meta.game
                 {
                     if (selections_finalized[i])
                     {
-                        if (player_team_selections[i] == 0)
+                        if (player_team_selections[i] == (int)e_team.ANGEL)
                             angel_count++;
-                        if (player_team_selections[i] == 1)
+                        if (player_team_selections[i] == (int)e_team.DEVIL)
                             devil_count++;
                     }
                 }

@@ -276,7 +276,7 @@ namespace meta.game
 
 		private int FlapFrame()
 		{
-			// Clamped so the frame index stays 0..2 and tex_array[5 + frame] stays within 5..7.
+			// Clamped so the frame index stays 0..2 and the wing frame stays within FALL..FALL3.
 			return Math.Max(0, Math.Min(2, (int)(flapCounter / flapFrameTime)));
 		}
 
@@ -311,31 +311,31 @@ namespace meta.game
 			// idle. Positive Y velocity is downward.
 			if (m_hit)
 			{
-				tex = tex_array[1];
+				tex = tex_array[(int)e_frames.HIT];
 			}
 			else if (_catchWindowTimer > 0 && m_carried_ball == null)
 			{
-				tex = tex_array[8];
+				tex = tex_array[(int)e_frames.CATCH];
 			}
 			else if (_catchCooldownTimer > 0 && m_carried_ball == null)
 			{
-				tex = tex_array[9];
+				tex = tex_array[(int)e_frames.WHIFF];
 			}
 			else if (m_gliding)
 			{
-				tex = tex_array[5 + FlapFrame()];
+				tex = tex_array[(int)e_frames.FALL + FlapFrame()];
 			}
 			else if (m_vVel.Y > 0)
 			{
-				tex = tex_array[5];
+				tex = tex_array[(int)e_frames.FALL];
 			}
 			else if (m_vVel.Y < 0)
 			{
-				tex = tex_array[4];
+				tex = tex_array[(int)e_frames.JUMP];
 			}
 			else
 			{
-				tex = tex_array[0];
+				tex = tex_array[(int)e_frames.ALIVE];
 			}
 
 			if (m_alive && (m_power == 3))
@@ -349,7 +349,7 @@ namespace meta.game
 				}
 				// The aura is twice the sprite size, offset by half a size, so it stays centred on
 				// the sprite.
-				spriteBatch.Draw(tex_array[2], 
+				spriteBatch.Draw(tex_array[(int)e_frames.AURA], 
 					game_cam.calculate_draw_rectangle(
 						m_vPos.X - _width/2f, 
 						m_vPos.Y - _height/2f, 

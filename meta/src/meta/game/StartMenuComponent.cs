@@ -50,8 +50,8 @@ namespace meta.game
             };
             title_pos = new Vector2(390f, 50f);
 
-            instruction_pos.X = 1280 / 2 - start_instruction_texture.Width / 2;
-            instruction_pos.Y = 720 / 2 - start_instruction_texture.Height / 2;
+            instruction_pos.X = GameParams.preferred_screen_width / 2 - start_instruction_texture.Width / 2;
+            instruction_pos.Y = GameParams.preferred_screen_height / 2 - start_instruction_texture.Height / 2;
 
             // The start prompt and the FFA entry share the same positions; they are never both
             // shown except while the prompt swoops away.
