@@ -172,7 +172,7 @@ namespace meta.game
             }
 
             spriteBatch.Draw(draw_tex, game_cam.calculate_draw_rectangle(m_vPos.X + draw_rectangle.X, m_vPos.Y + draw_rectangle.Y, draw_rectangle.Width, draw_rectangle.Height), source_rectangle, color, (float)angle, draw_center, effect, 0.0f);
-            if (GameParams.instance.@get(GameParams.ParameterRef.COLLISION_DEBUG) == 1.0f)
+            if (GameParams.instance.get(GameParams.ParameterRef.COLLISION_DEBUG) == 1.0f)
             {
                 CollisionBox collision_rect = this.collision_bounds();
                 spriteBatch.Draw(BaseGameComponent.pixel, game_cam.calculate_draw_rectangle(m_vPos.X + collision_rect.X, m_vPos.Y + collision_rect.Y, collision_rect.Width, collision_rect.Height), null, Microsoft.Xna.Framework.Color.White, 0.0f, Vector2.Zero, Microsoft.Xna.Framework.Graphics.SpriteEffects.None, 0.0f);
@@ -196,8 +196,8 @@ namespace meta.game
 
                 // The ball is pulled toward the carry point in proportion to distance, so it
                 // closes a fixed fraction of the gap each frame.
-                m_vVel.X = GameParams.instance.@get(GameParams.ParameterRef.BALL_ATTRACTION) * _destination.X;
-                m_vVel.Y = GameParams.instance.@get(GameParams.ParameterRef.BALL_ATTRACTION) * _destination.Y;
+                m_vVel.X = GameParams.instance.get(GameParams.ParameterRef.BALL_ATTRACTION) * _destination.X;
+                m_vVel.Y = GameParams.instance.get(GameParams.ParameterRef.BALL_ATTRACTION) * _destination.Y;
 
                 m_vPrevPos = m_vPos;
 
@@ -206,7 +206,7 @@ namespace meta.game
 
                 // While far from the carrier the ball passes through geometry so it cannot snag on
                 // the way in.
-                if ( _destination.Length() > GameParams.instance.@get(GameParams.ParameterRef.BALL_COLLIDE_CUTOFF) )
+                if ( _destination.Length() > GameParams.instance.get(GameParams.ParameterRef.BALL_COLLIDE_CUTOFF) )
                 {
                     _can_collide = false;
                 }
@@ -235,7 +235,7 @@ namespace meta.game
             }
             else
             {
-                m_vAcc.Y = GameParams.instance.@get(GameParams.ParameterRef.BALL_DENSITY) * GameParams.instance.@get(GameParams.ParameterRef.BALL_GRAVITY);
+                m_vAcc.Y = GameParams.instance.get(GameParams.ParameterRef.BALL_DENSITY) * GameParams.instance.get(GameParams.ParameterRef.BALL_GRAVITY);
 
                 m_vPrevPos = m_vPos;
 
@@ -271,8 +271,8 @@ namespace meta.game
                     _parent_component.spawn_cloud_puff(m_vPos);
                 }
                 else {
-                    m_vVel.X = -m_vVel.X * GameParams.instance.@get(GameParams.ParameterRef.BALL_HORIZONTAL_BOUNCE);
-                    m_vVel.Y = m_vVel.Y * GameParams.instance.@get(GameParams.ParameterRef.BALL_DRAG);
+                    m_vVel.X = -m_vVel.X * GameParams.instance.get(GameParams.ParameterRef.BALL_HORIZONTAL_BOUNCE);
+                    m_vVel.Y = m_vVel.Y * GameParams.instance.get(GameParams.ParameterRef.BALL_DRAG);
                     m_deadly = false;
                     m_sodeadly = false;
                     m_thrower = null;
@@ -294,8 +294,8 @@ namespace meta.game
                     _parent_component.spawn_cloud_puff(m_vPos);
                 }
                 else {
-                    m_vVel.Y = -m_vVel.Y * GameParams.instance.@get(GameParams.ParameterRef.BALL_VERTICAL_BOUNCE);
-                    m_vVel.X = m_vVel.X * GameParams.instance.@get(GameParams.ParameterRef.BALL_DRAG);
+                    m_vVel.Y = -m_vVel.Y * GameParams.instance.get(GameParams.ParameterRef.BALL_VERTICAL_BOUNCE);
+                    m_vVel.X = m_vVel.X * GameParams.instance.get(GameParams.ParameterRef.BALL_DRAG);
                     m_deadly = false;
                     m_sodeadly = false;
                     m_thrower = null;

@@ -54,10 +54,10 @@ namespace meta.game
         public override void initialize() 
         {
             // Starts near the top of the 30..200 glow band.
-            _glow_color.R = (byte)255;
-            _glow_color.G = (byte)255;
-            _glow_color.B = (byte)255;
-            _glow_color.A = (byte)201;
+            _glow_color.R = 255;
+            _glow_color.G = 255;
+            _glow_color.B = 255;
+            _glow_color.A = 201;
         }
         
         public override void load(e_component_type last) 

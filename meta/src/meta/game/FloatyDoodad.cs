@@ -37,12 +37,12 @@ namespace meta.game
 
             // Next's upper bound is exclusive, so the speed is 0.04 to 0.09 px per ms (about 0.64
             // to 1.44 px at 16 ms). Y stays 0, so clouds drift only to the right.
-            _velocity.X = (float)BaseGameComponent.rand.Next(4, 10) * 0.01f;
+            _velocity.X = BaseGameComponent.rand.Next(4, 10) * 0.01f;
         }
 
         public override void update(GameTime game_time)
         {
-            _position += _velocity * (float)game_time.ElapsedGameTime.Milliseconds;
+            _position += _velocity * game_time.ElapsedGameTime.Milliseconds;
 
             // Past x 3072 a cloud wraps to a random x from -3000 to -2001, so it re-enters from
             // the left after an offscreen delay.

@@ -150,7 +150,7 @@ namespace meta.game
                 Vector2 dir = _in_pos - _out_pos;
                 dir.Normalize();
 
-                _current_pos += dir * _fly_dir * FLY_SPEED * (float)game_time.ElapsedGameTime.Milliseconds;
+                _current_pos += dir * _fly_dir * FLY_SPEED * game_time.ElapsedGameTime.Milliseconds;
                 _current_pos.Y = Math.Min(Math.Max(_current_pos.Y, _in_pos.Y), _out_pos.Y);
 
                 _scale += _fly_dir * SCALE_SPEED * game_time.ElapsedGameTime.Milliseconds;

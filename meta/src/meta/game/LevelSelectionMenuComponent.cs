@@ -303,14 +303,14 @@ namespace meta.game
         private void StartTransitionIn()
         {
             _flying_banner.BeginSwoopIn();
-            _TransitionAlpha = (byte)0;
+            _TransitionAlpha = 0;
             _TransitionAlphaDelta = 15;
         }
 
         private void StartTransitionOut()
         {
             _flying_banner.BeginSwoopOut();
-            _TransitionAlpha = (byte)255;
+            _TransitionAlpha = 255;
             _TransitionAlphaDelta = -15;
         }
         #endregion

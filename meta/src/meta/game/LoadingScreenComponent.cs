@@ -41,7 +41,7 @@ namespace meta.game
             base.load(last);
 
             // A null emitter is passed, so the splash sound is played without a 3D position.
-            SoundManager.instance.playSound(SoundManager.e_sound_type.SPLASH_SCREEN_SOUND, (AudioEmitter)null);
+            SoundManager.instance.playSound(SoundManager.e_sound_type.SPLASH_SCREEN_SOUND, null);
         }
 
         public override void update(GameTime game_time)

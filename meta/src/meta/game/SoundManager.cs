@@ -269,7 +269,7 @@ namespace meta.game {
 			if (_volumeRampTimer > 0) {
 				// The fraction runs from 0 toward 1 as the timer counts down. Example: duration
 				// 1000, timer 750, ramping 0 to 1 gives t = 0.25 and volume 0.25.
-				float volume = (float)MathHelper.Lerp(_startVolume, _endVolume, 1f - ((float)_volumeRampTimer / (float)_rampDuration));
+				float volume = MathHelper.Lerp(_startVolume, _endVolume, 1f - ((float)_volumeRampTimer / _rampDuration));
 				setMusicVolume(volume);
 				// The timer can end below 0. The last step applied is the one computed before
 				// that, so the end volume may be reached only approximately.

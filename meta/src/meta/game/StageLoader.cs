@@ -77,7 +77,7 @@ namespace meta.game {
 			
 			level_file_path = level_file_path + index;
 			
-			return (Stage)manager.Load<Stage>(level_file_path);
+			return manager.Load<Stage>(level_file_path);
 		}
 	}
 }

@@ -81,11 +81,6 @@ namespace meta.game
         }
 
         public override void update(GameTime game_time) {
-            // This value is read every frame but not used here; ResetRampIns applies it to the
-            // flyers.
-            float _ramp_time = GameParams.instance.get(GameParams.ParameterRef.MENU_FLYER_ALPHA_RAMP_IN_TIME);
-
-
             //Start screen
             if(_start_state == e_start_state.PRESCREEN)
             {
@@ -330,9 +325,8 @@ namespace meta.game
         public override bool IsTransitionComplete() {
             // The start prompt is not included, so a transition is judged complete by the four
             // main-menu items alone.
-            bool _swoop_finished = !_team_item.Swooping && !_ffa_item.Swooping &&
-                                    !_how_to_item.Swooping && !_quit_item.Swooping;
-            return _swoop_finished;
+            return !_team_item.Swooping && !_ffa_item.Swooping &&
+                   !_how_to_item.Swooping && !_quit_item.Swooping;
         }
 
 
