@@ -17,7 +17,7 @@ namespace tests
             Assert.True(NetworkManager.connected);
             Assert.True(NetworkManager.hosting);
 
-            NetworkManager.broacast_input(PlayerIndex.Two);
+            NetworkManager.broadcast_input(PlayerIndex.Two);
             Assert.True(NetworkManager.local_gamer.IsDataAvailable);
             NetworkManager.update(new GameTime());
             Assert.False(NetworkManager.local_gamer.IsDataAvailable);

@@ -258,12 +258,12 @@ namespace engine.net
 
         public class NetGamePadState
         {
-            public NetGamePadState( GamePadState s )
+            public NetGamePadState( GamePadState state )
             {
-                _s = s;
+                this.state = state;
             }
 
-            public GamePadState _s;
+            public GamePadState state;
         }
 
         /// <summary>
@@ -314,7 +314,7 @@ namespace engine.net
         /// Packet layout: type byte, player byte, left stick Vector2, right trigger float,
         /// A-pressed bool; process_message and process_gamepad must read in exactly this order.
         /// </summary>
-        public static void broacast_input( PlayerIndex player_id )
+        public static void broadcast_input( PlayerIndex player_id )
         {
             if ( _session == null ) return;
 

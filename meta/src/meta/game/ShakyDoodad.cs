@@ -108,14 +108,14 @@ namespace meta.game
             }
 
             // Colour alpha is a byte, so the 0..1 Alpha is scaled; for example 0.5 gives 127.
-            Color need_to_make_a_separate_alpha_calculation = Color.White;
-            need_to_make_a_separate_alpha_calculation.A = (byte)(Alpha * 255);
+            Color color = Color.White;
+            color.A = (byte)(Alpha * 255);
 
             sprite_batch.Draw(
                 current_texture,
                 camera.calculate_draw_rectangle(draw_pos.X, draw_pos.Y, current_texture.Width * _scale, current_texture.Height * _scale),
                 null,
-                need_to_make_a_separate_alpha_calculation,
+                color,
                 _rotation,
                 _texture_center,
                 SpriteEffects.None,
